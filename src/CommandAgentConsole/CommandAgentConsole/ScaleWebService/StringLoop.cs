@@ -264,7 +264,7 @@ namespace ScaleWebService
                             dynamic cmdList = Activator.CreateInstance(listType);
                             for (int i = 0; i < taskResultParams.Data[CommandID].Items.Length; i++)
                             {
-                                var x = Convert.ChangeType(taskResultParams.Data[CommandID].Items[i], cmdType);
+                                dynamic x = Convert.ChangeType(taskResultParams.Data[CommandID].Items[i], cmdType);
                                 cmdList.Add(x);
                             }
                             cmdData.Items = cmdList.ToArray();
