@@ -59,10 +59,18 @@ namespace CommandAgentConsole.Tests
             Assert.Equal(3, result.SelectNodes("MT_RESULT_ALL/MTRESULT/RESULT").Count);
         }
 
-        [Fact]
-        public void ExecuteInFile_MissingInputFile_ReturnsFalse()
+        [Theory]
+        [InlineData(null)]
+        [InlineData("<MT_TASK_ALL><MTTASK><TASKID>T1</TASKID></MTTASK></MT_TASK_ALL>")]
+        public void ExecuteInFile_FailedTask_ReturnsFalse(string task)
         {
-            Assert.False(new FileLoop().ExecuteInFile(Path.Combine(Path.GetTempPath(), "no-such-task.xml"), Path.GetTempFileName(), true));
+            string inputFile = Path.Combine(Path.GetTempPath(), "no-such-task.xml");
+            if (task != null)
+            {
+                inputFile = Path.GetTempFileName();
+                File.WriteAllText(inputFile, task);
+            }
+            Assert.False(new FileLoop().ExecuteInFile(inputFile, Path.GetTempFileName(), true));
         }
 
         [Theory]

@@ -102,10 +102,17 @@ namespace ScaleWebService
             catch (Exception Ex)
             {
                 MTLogger.WriteLog(Ex.Message, Ex, LogLevel.ERROR);
-                if (ServiceChannel != null)
+                try
                 {
-                    ServiceChannel.Close();
+                    if (ServiceChannel != null)
+                    {
+                        ServiceChannel.Close();
+                    }
                 }
+                catch (Exception)
+                {
+                }
+                _taskStatus = TaskStatusEnum.执行错误;
             }
 
             #endregion
