@@ -73,8 +73,8 @@ namespace ScaleWebService
 
             #endregion
 
-            XmlIOCallback _callback = new XmlIOCallback(_taskID);
-            InstanceContext context = new InstanceContext(_callback);
+            XmlIOCallback callback = new XmlIOCallback(_taskID);
+            InstanceContext context = new InstanceContext(callback);
             BaseServerClient ServiceChannel = new BaseServerClient(context);
 
             #region 正常代码
@@ -87,15 +87,15 @@ namespace ScaleWebService
                 do
                 {
                     Thread.Sleep(50);
-                    if (_callback.TaskStatus != TaskStatusEnum.无状态 && !Synch)
+                    if (callback.TaskStatus != TaskStatusEnum.无状态 && !Synch)
                     {
                         break;
                     }
 
-                } while (_callback.TaskStatus != TaskStatusEnum.已完成 && _callback.TaskStatus != TaskStatusEnum.执行错误);
+                } while (callback.TaskStatus != TaskStatusEnum.已完成 && callback.TaskStatus != TaskStatusEnum.执行错误);
 
-                _taskStatus = _callback.TaskStatus;
-                _taskResultParams = _callback.TaskResult;
+                _taskStatus = callback.TaskStatus;
+                _taskResultParams = callback.TaskResult;
 
                 ServiceChannel.Close();
             }

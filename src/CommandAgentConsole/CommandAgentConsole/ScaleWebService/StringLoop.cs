@@ -92,8 +92,8 @@ namespace ScaleWebService
         private void ParamsLoop(object DataInput)
         {
             InputParams inputParms = DataInput as InputParams;
-            XmlIOCallback _callback = new XmlIOCallback(_taskID);
-            InstanceContext context = new InstanceContext(_callback);
+            XmlIOCallback callback = new XmlIOCallback(_taskID);
+            InstanceContext context = new InstanceContext(callback);
             BaseServerClient ServiceChannel = new BaseServerClient(context);
 
             #region 正常代码
@@ -107,19 +107,19 @@ namespace ScaleWebService
                 {
                     Thread.Sleep(50);
 
-                } while (_callback.TaskStatus != TaskStatusEnum.已完成 && _callback.TaskStatus != TaskStatusEnum.执行错误);
+                } while (callback.TaskStatus != TaskStatusEnum.已完成 && callback.TaskStatus != TaskStatusEnum.执行错误);
 
-                _errorCode = _callback.ErrorCode;
-                _taskStatus = _callback.TaskStatus;
-                if (_callback.TaskStatus == TaskStatusEnum.已完成)
+                _errorCode = callback.ErrorCode;
+                _taskStatus = callback.TaskStatus;
+                if (callback.TaskStatus == TaskStatusEnum.已完成)
                 {
-                    while (_callback.TaskResult == null)
+                    while (callback.TaskResult == null)
                     {
                         Thread.Sleep(50);
                     }
                 }
                 Thread.Sleep(50);
-                _taskResultParams = _callback.TaskResult;
+                _taskResultParams = callback.TaskResult;
                 context.Abort();
                 ServiceChannel.Close();
             }
