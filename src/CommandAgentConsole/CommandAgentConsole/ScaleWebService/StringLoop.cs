@@ -269,7 +269,7 @@ namespace ScaleWebService
                             }
                             cmdData.Items = cmdList.ToArray();
                             string strResultData = "";
-                            if (MTStdDataOutput.DataOutputTo((dynamic)cmdData, ref strResultData) == 0)
+                            if (MTStdDataOutput.DataOutputTo(cmdData, ref strResultData) == 0)
                             {
                                 XmlDocument xmlDocData = new XmlDocument();
                                 xmlDocData.LoadXml(strResultData);
